@@ -42,6 +42,12 @@ namespace DDSCommunication.Tests
 			int connected = screen.IndexOf("Status: Geräteverbindung hergestellt");
 			Assert.True(connected > 0 && screen.IndexOf("Status: keine", connected) > connected);
 		}
+
+		[Fact]
+		public void ProgramEndsInDevicePicker()
+		{
+			Assert.DoesNotContain("[1] - Beispielhafte", Run("9", "9"));
+		}
 	}
 
 	public class DDSTests

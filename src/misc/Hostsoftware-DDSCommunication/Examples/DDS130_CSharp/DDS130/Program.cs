@@ -17,7 +17,10 @@ namespace DDS130Demo
 			try
 			{
 				PickDevice();
-				ShowMenu();
+				if(device != null)
+				{
+					ShowMenu();
+				}
 			}
 			catch(Exception)
 			{
@@ -50,6 +53,7 @@ namespace DDS130Demo
                     device = new DDS130();
                     break;
                 default:
+                    device = null;
                     return;
             }
             device.SetDeviceConnectionState(false);
