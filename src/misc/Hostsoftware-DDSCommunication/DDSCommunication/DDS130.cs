@@ -20,7 +20,7 @@ namespace DDSCommunication
 		protected override string Transfer(string command)
 		{
 			uint count = 0;
-			if(!ftdi.IsOpen || ftdi.Write(command + "\n", command.Length + 1, ref count) != FTDI.FT_STATUS.FT_OK)
+			if(ftdi.Write(command + "\n", command.Length + 1, ref count) != FTDI.FT_STATUS.FT_OK)
 			{
 				return null;
 			}
