@@ -32,6 +32,12 @@ namespace FTD2XX_NET
 			return FT_STATUS.FT_OK;
 		}
 
+		// The device stand-in answers each line at once, so Read never has to wait for it.
+		public FT_STATUS SetTimeouts(uint readTimeout, uint writeTimeout)
+		{
+			return IsOpen ? FT_STATUS.FT_OK : FT_STATUS.FT_DEVICE_NOT_OPENED;
+		}
+
 		// Each complete line sent is a command; the device's answer line waits to be read.
 		public FT_STATUS Write(string dataBuffer, int numBytesToWrite, ref uint numBytesWritten)
 		{

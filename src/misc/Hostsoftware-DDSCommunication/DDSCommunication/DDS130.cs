@@ -14,7 +14,8 @@ namespace DDSCommunication
 			{
 				return !ftdi.IsOpen || ftdi.Close() == FTDI.FT_STATUS.FT_OK;
 			}
-			return ftdi.IsOpen || ftdi.OpenByIndex(0) == FTDI.FT_STATUS.FT_OK;
+			// Lese- und Schreib-Timeout wie beim DDS30, sonst wartet Read ohne Ende auf eine ausbleibende Antwort
+			return ftdi.IsOpen || ftdi.OpenByIndex(0) == FTDI.FT_STATUS.FT_OK && ftdi.SetTimeouts(2000, 2000) == FTDI.FT_STATUS.FT_OK;
 		}
 
 		protected override string Transfer(string command)
