@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using DDSCommunication;
 using System.IO.Ports;
 
@@ -40,14 +39,12 @@ namespace DDS130Demo
             Console.WriteLine("[9] - Programmende");
 
             int i_choice = GetValidChoice(new int[] { 1, 2, 9 });
-            String COM;
 
             switch (i_choice)
             {
                 case 1:
                     Console.WriteLine();
-                    COM = GetValidComPort();
-                    device = new DDS30(COM);
+                    device = new DDS30(GetValidComPort());
                     break;
                 case 2:
                     device = new DDS130();
@@ -259,7 +256,7 @@ namespace DDS130Demo
 		{
 			try
 			{
-				return (double)device.ReadFrequency();
+				return device.ReadFrequency();
 			}
 			catch(InvalidOperationException ex)
 			{
