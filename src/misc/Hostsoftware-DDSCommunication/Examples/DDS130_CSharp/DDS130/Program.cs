@@ -38,9 +38,9 @@ namespace DDS130Demo
             Console.WriteLine("[2] - DDS130 (USB)");
             Console.WriteLine("[9] - Programmende");
 
-            int i_choice = GetValidChoice(new int[] { 1, 2, 9 });
+            int choice = GetValidChoice(new int[] { 1, 2, 9 });
 
-            switch (i_choice)
+            switch (choice)
             {
                 case 1:
                     Console.WriteLine();
@@ -61,7 +61,7 @@ namespace DDS130Demo
 		{
 			List<int> validList = new List<int>(validInputs);
 			bool correctInput;
-			int index = -1;
+			int choice = -1;
 			Console.Write("Auswahl: ");
 			
 			do
@@ -69,8 +69,8 @@ namespace DDS130Demo
 				correctInput = true;
 				try
 				{
-					index = Int32.Parse(Console.ReadLine());
-					if(!validList.Contains(index))
+					choice = Int32.Parse(Console.ReadLine());
+					if(!validList.Contains(choice))
 					{
 						throw new Exception();
 					}
@@ -83,24 +83,24 @@ namespace DDS130Demo
 
 			} while(!correctInput);
 
-			return index;
+			return choice;
 		}
 
         private static String GetValidComPort()
         {
-            String[] strings = SerialPort.GetPortNames();
-            int[] numbers = new int[strings.Length];
+            String[] portNames = SerialPort.GetPortNames();
+            int[] portNumbers = new int[portNames.Length];
             
             Console.WriteLine("Bitte wählen Sie einen COM für die Verbindung.");
 
-            for (int i = 0; i < strings.Length; i++)
+            for (int i = 0; i < portNames.Length; i++)
             {
-                String s = strings[i];
-                numbers[i] = Int32.Parse(s.Substring(3, s.Length - 3));
-                Console.WriteLine("[" + numbers[i] + "] - " + s);
+                String s = portNames[i];
+                portNumbers[i] = Int32.Parse(s.Substring(3, s.Length - 3));
+                Console.WriteLine("[" + portNumbers[i] + "] - " + s);
             }
 
-            return "COM" + GetValidChoice(numbers);
+            return "COM" + GetValidChoice(portNumbers);
         }
 		
 		private static void ShowMenu()
